@@ -19,13 +19,18 @@ namespace Stubs
             get
             {
                 object valor;
-                Celulas.TryGetValue(Tuple.Create(Convert.ToInt32(linha), Convert.ToInt32(coluna)), out valor);
+                Celulas.TryGetValue(Chave(linha, coluna), out valor);
                 return valor;
             }
             set
             {
-                Celulas[Tuple.Create(Convert.ToInt32(linha), Convert.ToInt32(coluna))] = value;
+                Celulas[Chave(linha, coluna)] = value;
             }
+        }
+
+        private static Tuple<int, int> Chave(object linha, object coluna)
+        {
+            return Tuple.Create(Convert.ToInt32(linha), Convert.ToInt32(coluna));
         }
     }
 }
