@@ -67,8 +67,9 @@ namespace EvviNor
                 }
                 return result;
             }
-            catch (Exception)
+            catch (Exception msg)
             {
+                response = msg.ToString();
                 return response;
             }
 
@@ -97,8 +98,9 @@ namespace EvviNor
                 }
                 return result;
             }
-            catch (Exception)
+            catch (Exception msg)
             {
+                response = msg.ToString();
                 return response;
             }
 
@@ -127,8 +129,9 @@ namespace EvviNor
                 }
                 return result;
             }
-            catch (Exception)
+            catch (Exception msg)
             {
+                response = msg.ToString();
                 return response;
             }
 
@@ -280,7 +283,7 @@ namespace EvviNor
         {
             StringBuilder sb = new StringBuilder();
 
-            foreach (char c in input)
+            foreach (byte c in Encoding.GetEncoding(1252).GetBytes(input))
             {
                 sb.AppendFormat("{0:X2}", (int)c);
             }

@@ -240,7 +240,7 @@ namespace EvviNor
             {
 
                 var datahora = String.Format(@"<root><data>{0}</data>", DateTime.Today);
-                var strRequest = String.Format(@"{0}<user>{1}</user><password>{2}</password><app>valdatroDesktop</app></root>", datahora, usuario, senha);
+                var strRequest = String.Format(@"{0}<user>{1}</user><password>{2}</password><app>valdatroDesktop</app></root>", datahora, System.Security.SecurityElement.Escape(usuario), System.Security.SecurityElement.Escape(senha));
                 strRequest = Funcoes.ToHex(strRequest);
 
                 var urlServico = "http://" + GetEndereco() + @"/login.asp?";
