@@ -285,7 +285,7 @@ namespace EvviNor
 
             foreach (byte c in Encoding.GetEncoding(1252).GetBytes(input))
             {
-                sb.AppendFormat("{0:X2}", (int)c);
+                sb.AppendFormat("{0:X2}", c);
             }
 
             return sb.ToString().Trim();

@@ -16,14 +16,14 @@ namespace ixdevan
         public static string Validar ([MarshalAs(UnmanagedType.LPWStr)] string iString)
         {
             EvviNor.Acesso r = new EvviNor.Acesso();
-            return r.Validar(iString).ToString();
+            return r.Validar(iString);
         }
 
         [return: MarshalAs(UnmanagedType.LPWStr)]
         public static string Login([MarshalAs(UnmanagedType.LPWStr)] string usuario, [MarshalAs(UnmanagedType.LPWStr)] string senha)
         {
             EvviNor.Acesso r = new EvviNor.Acesso();
-            return r.Login(usuario, senha).ToString();
+            return r.Login(usuario, senha);
         }
 
         [return: MarshalAs(UnmanagedType.LPWStr)]
@@ -173,7 +173,7 @@ namespace EvviNor
                 s.Close();
                 r.Close();
                 response.Close();
-                return b.ToString();
+                return b;
             }
         }
         [ComVisible(false)]
@@ -185,7 +185,7 @@ namespace EvviNor
             }
 
             var dados = Encoding.UTF8.GetBytes(data);
-            var request = (HttpWebRequest)WebRequest.CreateHttp(url);
+            var request = WebRequest.CreateHttp(url);
             request.Method = "POST";
             request.ContentLength = dados.Length;
             using (var stream = request.GetRequestStream())
@@ -202,7 +202,7 @@ namespace EvviNor
                 s.Close();
                 r.Close();
                 response.Close();
-                return b.ToString();
+                return b;
             }
 
             
