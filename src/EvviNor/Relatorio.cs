@@ -42,7 +42,6 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string RelatorioLista(string dataInicial, string dataFinal, string idprocesso, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
                 return "sem acesso";
@@ -69,8 +68,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
@@ -78,7 +76,6 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string RelatorioGerencialRegistro(string data, string registro, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
                 return "sem acesso";
@@ -100,8 +97,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
@@ -109,7 +105,6 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string RelatorioGerencialReport(string data, string idreport, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
                 return "sem acesso";
@@ -131,8 +126,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
@@ -140,16 +134,13 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string RelatorioBoletim(string dataInicial, string dataFinal, string idreport, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
-                response = "sem acesso";
                 return "sem acesso";
             }
 
             if (!Acesso.GetMenus("d1"))
             {
-                response = "sem acesso";
                 return "sem acesso";
             }
             try
@@ -166,8 +157,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
@@ -175,16 +165,13 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string ProducaoLista(string dataFinal, string controle, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
-                response = "sem acesso";
                 return "sem acesso";
             }
 
             if (!Acesso.GetMenus("pro09"))
             {
-                response = "sem acesso";
                 return "sem acesso";
             }
             try
@@ -199,8 +186,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
@@ -208,18 +194,15 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string RelatorioOv(string data, string idprocessogrupo, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
                 Console.WriteLine("Sem autenticacao");
-                response = "sem acesso";
                 return "sem acesso";
             }
 
             if (!Acesso.GetMenus("pro4"))
             {
                 Console.WriteLine("Sem acesso ao menu");
-                response = "sem acesso";
                 return "sem acesso";
             }
 
@@ -236,8 +219,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
@@ -245,16 +227,13 @@ namespace EvviNor
         [System.Runtime.InteropServices.ComVisible(true)]
         public string RelatorioInterrupcoes(string data, string idprocesso, Worksheet plan = null) 
         {
-            string response = "";
             if (String.IsNullOrEmpty(Acesso.GetAutenticacao()))
             {
-                response = "sem acesso";
                 return "sem acesso";
             }
 
             if (!Acesso.GetMenus("pro2"))
             {
-                response = "sem acesso";
                 return "sem acesso";
             }
             try
@@ -269,8 +248,7 @@ namespace EvviNor
             }
             catch (Exception msg)
             {
-                response = msg.ToString();
-                return response;
+                return msg.ToString();
             }
 
         }
