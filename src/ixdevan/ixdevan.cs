@@ -13,10 +13,10 @@ namespace ixdevan
     public static class acesso
     {
         [return: MarshalAs(UnmanagedType.LPWStr)]
-        public static string Validar ([MarshalAs(UnmanagedType.LPWStr)] string iString)
+        public static string Validar ([MarshalAs(UnmanagedType.LPWStr)] string key)
         {
             EvviNor.Acesso r = new EvviNor.Acesso();
-            return r.Validar(iString);
+            return r.Validar(key);
         }
 
         [return: MarshalAs(UnmanagedType.LPWStr)]
