@@ -6,7 +6,6 @@ using System.Linq;
 using System.Web.Script.Serialization;
 using System.Net;
 using System.Runtime.InteropServices;
-using ixdevan;
 
 namespace ixdevan
 {
