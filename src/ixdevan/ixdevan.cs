@@ -141,7 +141,7 @@ namespace EvviNor
         [ComVisible(false)]
         public static bool GetMenus(string key)
         {
-            List<string> menus = configuracao.menus.Split(',').ToList().Where(x => x == key).ToList();
+            List<string> menus = configuracao.menus.Split(',').Where(x => x == key).ToList();
             if (menus.Count() > 0)
             {
                 return true;
