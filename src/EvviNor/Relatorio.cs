@@ -261,9 +261,9 @@ namespace EvviNor
         {
             StringBuilder sb = new StringBuilder();
 
-            foreach (byte c in Encoding.GetEncoding(1252).GetBytes(input))
+            foreach (byte b in Encoding.GetEncoding(1252).GetBytes(input))
             {
-                sb.AppendFormat("{0:X2}", c);
+                sb.AppendFormat("{0:X2}", b);
             }
 
             return sb.ToString().Trim();
